@@ -19,6 +19,30 @@ class Globals
    
 
     /// <summary>
+    /// Which job the waiting dialog (Scr2Form) shows: the device search, or the physical effect.
+    /// </summary>
+    public enum TypeScreen
+    {
+        BIDIR_WOP,
+        BIDIR_WOP_DURING_CONF,
+        BIDIR_PHY_EFFECT
+    }
+
+    public enum TypeBool
+    {
+        NO,
+        YES
+    }
+
+    /// <summary>
+    /// The tool that configured a radio device, written to it after its addresses.
+    /// </summary>
+    public enum TypeConfigTool : byte
+    {
+        CONFIG_ETS = 0x01
+    }
+
+    /// <summary>
     /// The value is sent as the first byte of the translation command.
     /// </summary>
     public enum TypeTranslation : byte
