@@ -38,6 +38,11 @@ namespace TR131_mc
             ushort.TryParse(ParamText(td.sMCIA, "RFPinCode"), NumberStyles.HexNumber, null, out iPin);
             td.iPin = iPin;
 
+            // The host may start the plug-in again in the same process: drop the last session's
+            // devices.
+            ETSDevices.Instance().Devices.Clear();
+            ETSDevices.Instance().ListOfSlowModeDevices.Clear();
+            RFDevices.Instance().Devices.Clear();
             foreach (IDevice device in devices)
             {
                 string sIA = device.IndividualAddressText;
