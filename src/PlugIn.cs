@@ -66,6 +66,7 @@ namespace TR131_mc
             {
                 home.ShowDialog();
             }
+            td.EvtViewer = null;
             td.LogFile.StopLogMode();
         }
 

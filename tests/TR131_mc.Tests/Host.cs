@@ -46,6 +46,9 @@ namespace TR131_mc.Tests
             thread.Start();
             PlugIn.Start(coupler, listDevices);
             thread.Join();
+            // The closed forms' drawing objects are finalized now, while no window draws.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             if (error != null)
             {
                 throw new Exception("script failed", error);
