@@ -202,6 +202,7 @@ namespace TR131_mc
 			Scr1Form.sDevType = ed.DevType;
 			Scr1Form.sDirType = ed.RFDirType;
 			Scr1Form.sIO = ed.IO;
+			TheDevice.Instance().EvtViewer.writeLine(rfmc.GetTextFromLabel("Title_scr1") + " : " + ed.IA + " - " + ed.Order + ", " + ed.Name, messageStyle.INFO);
 			using (Scr1Form dlgScr1 = new Scr1Form())
 			{
 				dlgScr1.ShowDialog(this);

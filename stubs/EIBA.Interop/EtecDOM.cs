@@ -108,6 +108,23 @@ namespace EIBA.Interop.EtecDOM
         public IDeviceParameters DeviceParameters { get { return m_parameters; } }
     }
 
+    public class CommunicationObject : ICommunicationObject
+    {
+        public IUIParameter ParentParameter { get; set; }
+    }
+
+    public class DeviceCommunicationObject : IDeviceCommunicationObject
+    {
+        public object Parent { get; set; }
+        public object CommunicationObjectNumber { get; set; }
+        public ICommunicationObject CommunicationObject { get; set; }
+    }
+
+    public class GroupAddressObject : IGroupAddress
+    {
+        public object GroupAddress { get; set; }
+    }
+
     /// <summary>
     /// Reads a project file: TR131Data, then Devices holding one Coupler and the Device elements,
     /// each with its attributes and Parameter children, as DataExport writes them.

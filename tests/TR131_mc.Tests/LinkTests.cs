@@ -1,3 +1,5 @@
+using System.Linq;
+using EIBA.Interop.EtecDOM;
 using Xunit;
 
 namespace TR131_mc.Tests
@@ -40,6 +42,36 @@ namespace TR131_mc.Tests
                 ParametersProc.Instance().ModifyETSParamByIA("1.1.1", "PAR_LINK_2", sSixLinks);
                 Assert.False(new Link("LNK 1.1.1 00AA00000001 0C01 0003 ").AddLinkToDeviceParam());
             });
+        }
+
+        [Fact]
+        public void ACouplerLinkTakesTheObjectNumberAsRadioAddressForUnidirectionalDevices()
+        {
+            Host.Run(home =>
+            {
+                ParametersProc.Instance().ModifyETSParamByIA("1.1.4", "RFSerialNumber", "00AA00000003");
+                ParametersProc.Instance().ModifyETSParamByIA("1.1.1", "RFSerialNumber", "00AA00000001");
+                GroupAddressObject groupAddress = new GroupAddressObject { GroupAddress = 0x0A01 };
+                LinkMC unidir = new LinkMC();
+                Assert.True(unidir.setRF2TP(ComObject("1.1.4", 4), groupAddress));
+                LinkMC bidir = new LinkMC();
+                Assert.True(bidir.setRF2TP(ComObject("1.1.1", 4), groupAddress));
+                Assert.Equal("TRA 00AA00000003 0005 0A01", unidir.ToString());
+                Assert.Equal("TRA 00AA00000001 0A01 0A01", bidir.ToString());
+
+                LinkMCs table = LinksProc.Instance().mListETSTrans;
+                table.AddEntry(new LinkMC(unidir.ToString()));
+                table.AddEntry(unidir);
+                Assert.Single(table.Dictionnary);
+                table.RemoveLink(unidir);
+                Assert.False(new LinkMC().setRF2TP(ComObject("1.1.3", 4), groupAddress));
+            });
+        }
+
+        private static IDeviceCommunicationObject ComObject(string sIA, short iNumber)
+        {
+            IDevice device = TheDevice.Instance().Devices[sIA].DeviceObject;
+            return new DeviceCommunicationObject { Parent = device, CommunicationObjectNumber = iNumber };
         }
 
         [Fact]
