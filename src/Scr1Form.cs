@@ -288,10 +288,11 @@ namespace TR131_mc
 			try
 			{
 				// Clearing dlgScr2 makes a second call skip the decrement. Both the UI thread and
-				// the dialog thread call this.
+				// the dialog thread call this; the dialog is closed on its own thread, and once its
+				// ShowDialog has returned it has no handle left to close.
 				if (dlgScr2 != null)
 				{
-					dlgScr2.Close();
+					if (dlgScr2.IsHandleCreated) dlgScr2.Invoke(new MethodInvoker(dlgScr2.Close));
 					dlgScr2 = null;
 					iThreadNumber--;
 				}
