@@ -20,7 +20,7 @@ namespace TR131_mc
             {
                 string[] tmp = str.Split(" ".ToCharArray());
                 byte[] retVal = new byte[tmp.Length];
-                for (byte i = 0; i < tmp.Length; i++) 
+                for (int i = 0; i < tmp.Length; i++) 
                 {
                     retVal[i] = byte.Parse(tmp[i].Substring(2), System.Globalization.NumberStyles.HexNumber);
                 }

@@ -51,10 +51,12 @@ namespace TR131_mc
                                     while (m_document.Read())
                                     {
                                         int nr;
-                                        // A Parameter whose unique number is missing or not an
-                                        // integer is skipped, and its Value is never read.
+                                        // A Parameter whose unique number is missing, not an
+                                        // integer or not on the coupler is skipped, and its Value
+                                        // is never read.
                                         if (m_document.Name == "Parameter" && m_document.NodeType == XmlNodeType.Element &&
-                                            Int32.TryParse(m_document.GetAttribute("Parameter.UniqueNumber"), out nr))
+                                            Int32.TryParse(m_document.GetAttribute("Parameter.UniqueNumber"), out nr) &&
+                                            device.ParamsByUniqueNumber.ContainsKey(nr))
                                         {
                                             while (m_document.Read())
                                             {

@@ -258,9 +258,8 @@ namespace TR131_mc
 		private void toolStripButton5_Click(object sender, EventArgs e)
 		{
 			string sFile = AskFile(new SaveFileDialog(), "Text file (*.txt)|*.txt");
-			if (sFile != null)
+			if (sFile != null && Run("Save events", delegate { TheDevice.Instance().EvtViewer.SaveInFile(sFile); }))
 			{
-				TheDevice.Instance().EvtViewer.SaveInFile(sFile);
 				TheDevice.Instance().EvtViewer.writeLine(rfmc.GetTextFromLabel("Log_saved") + " " + sFile, messageStyle.SUCCESS);
 			}
 		}

@@ -90,6 +90,12 @@ namespace TR131_mc
             ListViewItem.ListViewSubItem R0Item = new ListViewItem.ListViewSubItem();
             R0Item.Text = ParData;
             wItem.SubItems.Add(R0Item);
+            // Invoke throws once the panel is disposed or before its handle exists, for example
+            // while the form is closing, so the line is dropped then.
+            if (mPanel.IsDisposed || !mPanel.IsHandleCreated)
+            {
+                return;
+            }
             mPanel.Invoke(new MethodInvoker(delegate
                                                 {
                                                     // Skips the add once the panel is disposed or has no
@@ -107,7 +113,7 @@ namespace TR131_mc
 
         /// <summary>
         /// Writes a header and then one line per item, with each non-empty cell followed by ';'.
-        /// Any exception closes the writer and returns without rethrowing.
+        /// Any exception closes the writer and is thrown on to the caller.
         /// </summary>
         internal void SaveInFile(string fileName)
         {
@@ -138,6 +144,7 @@ namespace TR131_mc
             {
                 if (wStreamWriter != null)
                     wStreamWriter.Close();
+                throw;
             }
         } 
     }

@@ -50,6 +50,7 @@ namespace TR131_mc
                 // Throws if the key exists without a TraceLevel value, since oValue is then null;
                 // a non-numeric value throws in Int16.Parse.
                 TheDevice.Instance().iTraceLevel = Int16.Parse(oValue.ToString());
+                rk.Close();
             }
         }
 

@@ -61,13 +61,12 @@ namespace TR131_mc
         }
 
         /// <summary>
-        /// The result of the send is ignored; this always returns true.
+        /// Returns the result of the send.
         /// </summary>
         internal bool UnidirGetPincode()
         {
             // force new pincode value to 0 for requesting the reading of this parameter
-            UnidirSetPincode(0);
-            return true;
+            return UnidirSetPincode(0);
         }
 
         /// <summary>

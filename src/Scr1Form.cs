@@ -48,6 +48,11 @@ namespace TR131_mc
 		private PhysicAccesses pa = new PhysicAccesses();
 		private ListViewColumnSorter lvwColumnSorter;
 		private Scr2Form dlgScr2;
+		/// <summary>
+		/// The UI thread and the dialog thread both stop the dialog, so dlgScr2 is checked and
+		/// cleared under this lock.
+		/// </summary>
+		private readonly object oDialogLock = new object();
 		private int iCompatible;
 		/// <summary>
 		/// These are static, so every instance reads the same project entry. They are used at load,
@@ -287,14 +292,16 @@ namespace TR131_mc
 			bStopDialog = true;
 			try
 			{
-				// Clearing dlgScr2 makes a second call skip the decrement. Both the UI thread and
+				// Clearing dlgScr2 makes a second call skip the close. Both the UI thread and
 				// the dialog thread call this; the dialog is closed on its own thread, and once its
 				// ShowDialog has returned it has no handle left to close.
-				if (dlgScr2 != null)
+				lock (oDialogLock)
 				{
-					if (dlgScr2.IsHandleCreated) dlgScr2.Invoke(new MethodInvoker(dlgScr2.Close));
-					dlgScr2 = null;
-					iThreadNumber--;
+					if (dlgScr2 != null)
+					{
+						if (dlgScr2.IsHandleCreated) dlgScr2.Invoke(new MethodInvoker(dlgScr2.Close));
+						dlgScr2 = null;
+					}
 				}
 			}
 			catch (Exception ex)
@@ -333,6 +340,9 @@ namespace TR131_mc
 					}
 				}
 			}
+			// The thread that took the count gives it back, also when the job ended before a
+			// dialog was made.
+			iThreadNumber--;
 		}
 
 		/// <summary>
@@ -1065,6 +1075,7 @@ namespace TR131_mc
 				else
 				{
 					toolStripButton3.Enabled = false;
+					toolStripButton4.Enabled = false;
 				}
 			}
 			else

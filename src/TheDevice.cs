@@ -148,15 +148,15 @@ namespace TR131_mc
 
         /// <summary>
         /// Reads the first six bytes of aMCSN as 12 uppercase hex digits; for example,
-        /// {0x00,0x11,0x22,0x33,0x44,0xAA} gives "0011223344AA". Fewer than six bytes gives null,
-        /// and extra bytes are ignored.
+        /// {0x00,0x11,0x22,0x33,0x44,0xAA} gives "0011223344AA". No array or fewer than six bytes
+        /// gives null, and extra bytes are ignored.
         /// </summary>
         internal string sMCSN
         {
             get
             {
                 string sTemp = null;
-                if (aMCSN.Length >= 6)
+                if (aMCSN != null && aMCSN.Length >= 6)
                 {
                     sTemp = aMCSN[0].ToString("X2");
                     sTemp += aMCSN[1].ToString("X2");

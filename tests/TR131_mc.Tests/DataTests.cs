@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 using EIBA.Interop.EtecDOM;
 using Xunit;
 
@@ -37,7 +38,8 @@ namespace TR131_mc.Tests
                 ProjectFile.Load("coupler_export.xml", out listDevices);
                 Assert.Empty(listDevices);
 
-                File.WriteAllText("coupler_import.xml", File.ReadAllText("coupler_export.xml").Replace("<Value>1234</Value>", "<Value>4321</Value>"), Encoding.Unicode);
+                File.WriteAllText("coupler_import.xml", File.ReadAllText("coupler_export.xml").Replace("<Value>1234</Value>", "<Value>4321</Value>")
+                    .Replace("<Parameter Parameter.UniqueNumber=\"3\"", "<Parameter Parameter.UniqueNumber=\"99\"><Value>7</Value></Parameter><Parameter Parameter.UniqueNumber=\"3\""), Encoding.Unicode);
                 using (DataImport import = new DataImport("coupler_import.xml"))
                 {
                     import.Import();
@@ -60,6 +62,8 @@ namespace TR131_mc.Tests
                 Assert.EndsWith(";Plug-in started;", asLines[1]);
                 Assert.EndsWith(";Coupler unreachable;", asLines[2]);
             });
+            // A line logged before the panel has a window is dropped.
+            new InfoPanel(new ListView()).writeLine("Before the window");
         }
 
         [Fact]

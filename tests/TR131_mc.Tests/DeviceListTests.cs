@@ -2,7 +2,9 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
+using EIBA.Interop.Falcon;
 using Xunit;
 
 namespace TR131_mc.Tests
@@ -143,6 +145,17 @@ namespace TR131_mc.Tests
                 Host.WaitClosed(scr2);
                 Host.Ui(scr1, () => { });
                 Assert.False(radio.EffectOn);
+
+                // The device no longer answers, so the effect ends before its dialog thread, held
+                // while the previous one leaves, gets to a dialog; that thread still gives its
+                // count back, or the next dialog thread would wait for ever.
+                SimulatedBus.Instance().Devices.Remove(radio);
+                Scr1Form.iThreadNumber++;
+                Host.Click(scr1, "toolStripButton4");
+                Host.Ui(scr1, () => { });
+                Scr1Form.iThreadNumber--;
+                Assert.True(Host.Get<Thread>(scr1, "ThreadJobUpdateDialog").Join(5000));
+                Assert.Equal(0, Scr1Form.iThreadNumber);
             });
         }
 

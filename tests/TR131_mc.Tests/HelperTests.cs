@@ -1,4 +1,6 @@
+using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace TR131_mc.Tests
@@ -13,6 +15,9 @@ namespace TR131_mc.Tests
             Assert.Equal(0x1203, calc.XYZsIAToInt("1.2.3"));
             Assert.Equal(new byte[] { 0x0A, 0xFF }, calc.HexaStrToByteArr("0x0A 0xFF"));
             Assert.Empty(calc.HexaStrToByteArr("0x0A 0xZZ"));
+            Task<byte[]> convert = Task.Run(() => calc.HexaStrToByteArr(string.Join(" ", Enumerable.Repeat("0x01", 256))));
+            Assert.True(convert.Wait(5000));
+            Assert.Equal(256, convert.Result.Length);
             Assert.Null(calc.StrToByteArr("0009"));
             Assert.Equal("0x00 0x09", calc.StrToStr0x(calc.Str0xToStr("0x00 0x09")));
         }
@@ -20,6 +25,8 @@ namespace TR131_mc.Tests
         [Fact]
         public void CouplerSerialNumberIsKeptAsSixBytes()
         {
+            TheDevice.Instance().aMCSN = null;
+            Assert.Null(TheDevice.Instance().sMCSN);
             TheDevice.Instance().sMCSN = "0011223344AA";
             TheDevice.Instance().sMCSN = "0011";
             Assert.Equal(new byte[] { 0x00, 0x11, 0x22, 0x33, 0x44, 0xAA }, TheDevice.Instance().aMCSN);
