@@ -53,9 +53,7 @@ namespace TR131_mc
         /// </summary>
         public static int SendMsgToEts(IntPtr hWnd, EIBA.Interop.EtecDOM.IDevice device, bool localConnection, bool connectionless, uint accessKey, ref Guid riid, out EIBA.Interop.EtecHawk.IDeviceManagement2 deviceManagement)
         {
-            IntPtr result = System.IntPtr.Zero;
-
-            result = Ets3Helper.GetWindow(hWnd, (uint)eCmd.GW_OWNER);
+            IntPtr result = Ets3Helper.GetWindow(hWnd, (uint)eCmd.GW_OWNER);
 
             // The reply to the registered message is taken as the address of the host's
             // GetLifeDeviceConnection function and called through the delegate below. The delegate
@@ -79,35 +77,35 @@ namespace TR131_mc
             switch (communicationObjectLength)
             {
                 case 0:
-                    return (short)1;
+                    return 1;
                 case 1:
-                    return (short)2;
+                    return 2;
                 case 2:
-                    return (short)3;
+                    return 3;
                 case 3:
-                    return (short)4;
+                    return 4;
                 case 4:
-                    return (short)5;
+                    return 5;
                 case 5:
-                    return (short)6;
+                    return 6;
                 case 6:
-                    return (short)7;
+                    return 7;
                 case 7:
-                    return (short)8;
+                    return 8;
                 case 8:
-                    return (short)16;
+                    return 16;
                 case 9:
-                    return (short)24;
+                    return 24;
                 case 10:
-                    return (short)32;
+                    return 32;
                 case 11:
-                    return (short)48;
+                    return 48;
                 case 12:
-                    return (short)64;
+                    return 64;
                 case 13:
-                    return (short)80;
+                    return 80;
                 case 14:
-                    return (short)112;
+                    return 112;
             }
             return -1;
         }

@@ -20,7 +20,6 @@ namespace TR131_mc
       string returnMessage;
       string hexnum;
       long comNum;
-      string retString;
       try
       {
         // Keeps everything after the first ":" and the character after it. A message "Error:
@@ -108,14 +107,12 @@ namespace TR131_mc
           // Hex numbers that are not listed here give this generic name rather than an error.
           default: returnMessage = "FALCON_E_DEFAULT"; break;
         }
-        retString= returnMessage;
       }
       catch (Exception ex2)
       {
         returnMessage = (ex2.Message + Environment.NewLine + ex2.StackTrace);
-        retString = returnMessage;
       }
-      return retString;
+      return returnMessage;
     }
   }
 }

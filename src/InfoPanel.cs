@@ -140,7 +140,7 @@ namespace TR131_mc
                 }
                 wStreamWriter.Close();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 if (wStreamWriter != null)
                     wStreamWriter.Close();

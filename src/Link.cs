@@ -160,9 +160,7 @@ namespace TR131_mc
                 }
                 // Appends to whatever the parameter already held; an unreadable value counts as
                 // empty.
-                string templink2 = templink + this.ToString();
-
-                ParametersProc.Instance().ModifyETSParamByIA(mTargetIndAdd, Param, templink2);
+                ParametersProc.Instance().ModifyETSParamByIA(mTargetIndAdd, Param, templink + this.ToString());
 
                 return true;
             }
@@ -194,7 +192,7 @@ namespace TR131_mc
                     // neighbouring entries stay intact.
                     templink = templink.Remove(templink.IndexOf(this.ToString()), this.ToString().Length);
 
-                    ParametersProc.Instance().ModifyETSParamByIA(mTargetIndAdd, Param, templink.ToString());
+                    ParametersProc.Instance().ModifyETSParamByIA(mTargetIndAdd, Param, templink);
 
                     return true;
                 }

@@ -37,7 +37,7 @@ namespace TR131_mc
             RFDevice retDevice = null;
             if (m_DevicesInRF.ContainsKey(sn))
             {
-                retDevice =(RFDevice)m_DevicesInRF[sn];
+                retDevice = m_DevicesInRF[sn];
             }
             return retDevice;
         }

@@ -25,7 +25,7 @@ namespace TR131_mc
 
             // create frame
             ParChannelNum |= 64;
-            trame[0] = (byte)ParChannelNum;
+            trame[0] = ParChannelNum;
             // Only the low byte of the CRC over the six serial-number bytes is sent; ParSN must
             // hold at least six bytes.
             trame[1] = (byte)calc.Crc16(ParSN, 6);
@@ -74,8 +74,6 @@ namespace TR131_mc
         /// </summary>
         internal bool UnidirFactorySet()
         {
-            Calculations calc = new Calculations();
-
             string SSend;
             byte[] trame = new byte[6];
 

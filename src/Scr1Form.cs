@@ -454,8 +454,6 @@ namespace TR131_mc
 			{
 				foreach(RFDevice rfDesc in RFDevices.Instance().Devices.Values)
 				{
-					Calculations cal = new Calculations();
-
 					// AP version bypass
 					if(sDevAP != null && rfDesc.DD2Version != null)
 					{
@@ -669,9 +667,7 @@ namespace TR131_mc
 		private void toolStripButton3_Click(object sender, EventArgs e)
 		{
 			Calculations ma = new Calculations();
-			string sItemRefSN = null;
 			string sItemDestSN = null;
-			string sIACalc = null;
 			string sIAVerifyRead;
 			bool isIAValid;
 
@@ -686,7 +682,6 @@ namespace TR131_mc
 			{
 				if(item.Selected)
 				{
-					sItemRefSN = item.SubItems[0].Text;
 					sItemDestSN = item.SubItems[3].Text; // SN column
 				}
 			}
@@ -722,8 +717,6 @@ namespace TR131_mc
 							Thread.Sleep(1000);
 
 							TheDevice.Instance().EvtViewer.writeLine(rfmc.GetTextFromLabel("Check_IA") + " " + sDevIA + " ...", messageStyle.INFO);
-							sIAVerifyRead=null;
-
 							isIAValid=pa.IAReadBySN(Globals.TypeBool.YES, sItemDestSN, out sIAVerifyRead);
 							if(!isIAValid)
 							{
@@ -998,7 +991,7 @@ namespace TR131_mc
 								// This runs on the UI thread until the Scr2Form is closed (which
 								// sets bStopDialog) or an effect call fails. Each pass toggles
 								// heroOn.
-								while(!bStopDialog && bEffectOk != false)
+								while(!bStopDialog && bEffectOk)
 								{
 									bEffectOk = pa.SeveralPhysicalEffectByDD2(rfdevice.DD2, heroOn, false, 3000);
 									heroOn = !heroOn;

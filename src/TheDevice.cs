@@ -173,7 +173,7 @@ namespace TR131_mc
             // existing array is reused, so bytes beyond the sixth keep their old values.
             set
             {
-                if (value.Length == (12))
+                if (value.Length == 12)
                 {
                     if (aMCSN == null)
                         aMCSN = new byte[6];
