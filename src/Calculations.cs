@@ -83,48 +83,48 @@ namespace TR131_mc
         /// </summary>
         internal ushort Crc16(byte[] Buffer, ushort iLength)
         {
-            byte W5;
-            byte W1;
-            ushort W0;
-            W1 = 0;
-            W0 = 0;
+            byte cData;
+            byte cBit;
+            ushort iCrc;
+            cBit = 0;
+            iCrc = 0;
             ushort i;
             for (i = 0; i < iLength; i++)
             {
-                W5 = Buffer[i];
-                W1 = 0;
-                while (W1 < 8)
+                cData = Buffer[i];
+                cBit = 0;
+                while (cBit < 8)
                 {
-                    if ((W5 & 0x80) == 0x80)
+                    if ((cData & 0x80) == 0x80)
                     {
-                        if ((W0 & 0x8000) == 0x8000)
+                        if ((iCrc & 0x8000) == 0x8000)
                         {
-                            W0 <<= 1;
+                            iCrc <<= 1;
 
                         }
                         else
                         {
-                            W0 <<= 1;
-                            W0 ^= 0x3D65;
+                            iCrc <<= 1;
+                            iCrc ^= 0x3D65;
                         }
                     }
                     else
                     {
-                        if ((W0 & 0x8000) == 0x8000)
+                        if ((iCrc & 0x8000) == 0x8000)
                         {
-                            W0 <<= 1;
-                            W0 ^= 0x3D65;
+                            iCrc <<= 1;
+                            iCrc ^= 0x3D65;
                         }
                         else
                         {
-                            W0 <<= 1;
+                            iCrc <<= 1;
                         }
                     }
-                    W1++; W5 <<= 1;
+                    cBit++; cData <<= 1;
                 }
             }
-            W0 = (ushort)(W0 ^ 0xFFFF);
-            return W0;
+            iCrc = (ushort)(iCrc ^ 0xFFFF);
+            return iCrc;
         }
 
         /// <summary>
@@ -156,10 +156,10 @@ namespace TR131_mc
         /// </summary>
         internal int XYZsIAToInt(string sXYZ)
         {
-            string[] SXYZ = sXYZ.Split(new char[] { '.' });
-            byte xX = byte.Parse(SXYZ[0], System.Globalization.NumberStyles.Integer);
-            byte xY = byte.Parse(SXYZ[1], System.Globalization.NumberStyles.Integer);
-            byte xZ = byte.Parse(SXYZ[2], System.Globalization.NumberStyles.Integer);
+            string[] tsXYZ = sXYZ.Split(new char[] { '.' });
+            byte xX = byte.Parse(tsXYZ[0], System.Globalization.NumberStyles.Integer);
+            byte xY = byte.Parse(tsXYZ[1], System.Globalization.NumberStyles.Integer);
+            byte xZ = byte.Parse(tsXYZ[2], System.Globalization.NumberStyles.Integer);
             int iIA = (xX << 12) + (xY << 8) + xZ;
             return iIA;
         }

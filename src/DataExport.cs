@@ -205,13 +205,13 @@ namespace TR131_mc
                     m_document.WriteStartAttribute("IA");
                     m_document.WriteValue(pair.Key);
                     m_document.WriteEndAttribute();
-                    foreach (var key in pair.Value)
+                    foreach (var entry in pair.Value)
                     {
                         m_document.WriteStartElement("VDParameter");
                         m_document.WriteStartAttribute("Index");
-                        m_document.WriteValue(key.Key);
+                        m_document.WriteValue(entry.Key);
                         m_document.WriteEndAttribute();
-                        m_document.WriteValue(key.Value);
+                        m_document.WriteValue(entry.Value);
                         m_document.WriteEndElement();
                     }
                     m_document.WriteEndElement();
@@ -226,13 +226,13 @@ namespace TR131_mc
                 // The Link objects themselves are not written.
                 foreach (KeyValuePair<string, Links> pair in LinksProc.Instance().mDictionnaryETSLinks)
                 {
-                    foreach (var toString in pair.Value.Dictionnary.Keys)
+                    foreach (var linkText in pair.Value.Dictionnary.Keys)
                     {
                         m_document.WriteStartElement("Link");
                         m_document.WriteStartAttribute("DeviceIA");
                         m_document.WriteValue(pair.Key);
                         m_document.WriteEndAttribute();
-                        m_document.WriteValue(toString);
+                        m_document.WriteValue(linkText);
                         m_document.WriteEndElement();
                     }
                 }
@@ -240,13 +240,13 @@ namespace TR131_mc
                 m_document.WriteStartElement("DevicesRFLinks");
                 foreach (KeyValuePair<string, Links> pair in LinksProc.Instance().mDictionnaryRFLinks)
                 {
-                    foreach (var toString in pair.Value.Dictionnary.Keys)
+                    foreach (var linkText in pair.Value.Dictionnary.Keys)
                     {
                         m_document.WriteStartElement("Link");
                         m_document.WriteStartAttribute("DeviceIA");
                         m_document.WriteValue(pair.Key);
                         m_document.WriteEndAttribute();
-                        m_document.WriteValue(toString);
+                        m_document.WriteValue(linkText);
                         m_document.WriteEndElement();
                     }
                 }
@@ -256,10 +256,10 @@ namespace TR131_mc
                 m_document.WriteStartElement("CouplerETSLinks");
                 // Coupler ETS links carry no DeviceIA attribute because they belong to the coupler
                 // itself.
-                foreach (var toString in LinksProc.Instance().mListETSTrans.Dictionnary.Keys)
+                foreach (var linkText in LinksProc.Instance().mListETSTrans.Dictionnary.Keys)
                 {
                     m_document.WriteStartElement("Link");
-                    m_document.WriteValue(toString);
+                    m_document.WriteValue(linkText);
                     m_document.WriteEndElement();
                 }
                 m_document.WriteEndElement();

@@ -31,10 +31,10 @@ namespace TR131_mc
             mPanel.FullRowSelect = true;
             // Image index 0 is the blank icon and 1 is the error icon. writeLine relies on this
             // order.
-            ImageList imageLit = new ImageList();
-            imageLit.Images.Add(TR131_mc.Properties.Resources.Empty);
-            imageLit.Images.Add(TR131_mc.Properties.Resources.Error);
-            mPanel.SmallImageList = imageLit;
+            ImageList imageList = new ImageList();
+            imageList.Images.Add(TR131_mc.Properties.Resources.Empty);
+            imageList.Images.Add(TR131_mc.Properties.Resources.Error);
+            mPanel.SmallImageList = imageList;
         }
         
         internal void writeLine(string ParData)
@@ -87,9 +87,9 @@ namespace TR131_mc
             wItem.ForeColor = lNewMessageColor;
             wItem.BackColor = lBackColor;
             wItem.ImageIndex = lIconIndex;
-            ListViewItem.ListViewSubItem R0Item = new ListViewItem.ListViewSubItem();
-            R0Item.Text = ParData;
-            wItem.SubItems.Add(R0Item);
+            ListViewItem.ListViewSubItem wSubItem = new ListViewItem.ListViewSubItem();
+            wSubItem.Text = ParData;
+            wItem.SubItems.Add(wSubItem);
             // Invoke throws once the panel is disposed or before its handle exists, for example
             // while the form is closing, so the line is dropped then.
             if (mPanel.IsDisposed || !mPanel.IsHandleCreated)

@@ -64,13 +64,13 @@ namespace TR131_mc
         /// </summary>
         internal bool setFromMC(string ParIndAdd, short ParObjNum, string ParSNMC, IGroupAddress ParGroupAddress)
         {
-            object vIndType;
+            object oValue;
             mTargetIndAdd = ParIndAdd;
             mObjNum = ParObjNum;
-            vIndType = ParGroupAddress.GroupAddress;
-            if (vIndType.GetType() == typeof(System.Int32))
+            oValue = ParGroupAddress.GroupAddress;
+            if (oValue.GetType() == typeof(System.Int32))
             {
-                mGrpAdd = (int)vIndType;
+                mGrpAdd = (int)oValue;
                 mSerialNumber = ParSNMC;
                 if (mSerialNumber != null)
                 {
@@ -90,34 +90,34 @@ namespace TR131_mc
         /// </summary>
         internal bool set(string ParIndAdd, short ParObjNum, IDeviceCommunicationObject ParTxObj, IDeviceCommunicationObject ParRxObj, IGroupAddress ParGroupAddress)
         {
-            object vIndType;
+            object oValue;
             mTargetIndAdd = ParIndAdd;
             mObjNum = ParObjNum;
-            vIndType = ParGroupAddress.GroupAddress;
-            if (vIndType.GetType() == typeof(System.Int32))
+            oValue = ParGroupAddress.GroupAddress;
+            if (oValue.GetType() == typeof(System.Int32))
             {
-                mGrpAdd = (int)vIndType;
-                vIndType = null;
-                if (ParametersProc.Instance().GetParamValue(((IDevice)ParTxObj.Parent).IndividualAddressText, "RFSerialNumber", out vIndType))
+                mGrpAdd = (int)oValue;
+                oValue = null;
+                if (ParametersProc.Instance().GetParamValue(((IDevice)ParTxObj.Parent).IndividualAddressText, "RFSerialNumber", out oValue))
                 {
-                    mSerialNumber = (string)vIndType;
+                    mSerialNumber = (string)oValue;
                     if (mSerialNumber != null)
                     {
                         if (mSerialNumber.Length == 12)
                         {
-                            vIndType = null;
-                            if (ParametersProc.Instance().GetParamValue(((IDevice)ParTxObj.Parent).IndividualAddressText, "RFDirectionType", out vIndType))
+                            oValue = null;
+                            if (ParametersProc.Instance().GetParamValue(((IDevice)ParTxObj.Parent).IndividualAddressText, "RFDirectionType", out oValue))
                             {
                                 // Unidirectional devices store the transmitting object number plus
                                 // one in place of the group address; for example, object 4 gives
                                 // 5. The object number must be boxed as Int16, otherwise the
                                 // method returns false.
-                                if (vIndType.ToString() == "CodePin Unidir" || vIndType.ToString() == "BP Addr Unidir")
+                                if (oValue.ToString() == "CodePin Unidir" || oValue.ToString() == "BP Addr Unidir")
                                 {
-                                    vIndType = ParTxObj.CommunicationObjectNumber;
-                                    if (vIndType.GetType() == typeof(System.Int16))
+                                    oValue = ParTxObj.CommunicationObjectNumber;
+                                    if (oValue.GetType() == typeof(System.Int16))
                                     {
-                                        mGrpAdd = (short)vIndType;
+                                        mGrpAdd = (short)oValue;
                                         mGrpAdd++;
                                         return true;
                                     }

@@ -50,11 +50,11 @@ namespace TR131_mc
         {
             Dictionary<string, RFDevice> retIANumbers = new Dictionary<string, RFDevice>();
 
-            foreach (RFDevice RFDevices in m_DevicesInRF.Values)
+            foreach (RFDevice rfDevice in m_DevicesInRF.Values)
             {
-                if (RFDevices.IA == ia)
+                if (rfDevice.IA == ia)
                 {
-                    retIANumbers.Add(RFDevices.SN,RFDevices);
+                    retIANumbers.Add(rfDevice.SN,rfDevice);
                 }
             }
             return retIANumbers;

@@ -51,11 +51,11 @@ namespace TR131_mc
         m_RC = value; 
       }
     }
-    internal byte this[ushort iSize]
+    internal byte this[ushort iIndex]
     {
       set
       {
-        SetDataAtIndex(iSize, value);
+        SetDataAtIndex(iIndex, value);
       }
     }
     internal byte[] Data

@@ -972,7 +972,7 @@ namespace TR131_mc
 				try
 				{
 					string sItemDestSN;
-					bool heroOn;
+					bool bEffectOn;
 					bool bEffectOk;
 
 					// Useless, use to catch ListView SN item if one selected
@@ -985,16 +985,16 @@ namespace TR131_mc
 
 							if(rfdevice.SN == sItemDestSN)
 							{
-								heroOn = true;
+								bEffectOn = true;
 								bEffectOk = true;
 								
 								// This runs on the UI thread until the Scr2Form is closed (which
 								// sets bStopDialog) or an effect call fails. Each pass toggles
-								// heroOn.
+								// bEffectOn.
 								while(!bStopDialog && bEffectOk)
 								{
-									bEffectOk = pa.SeveralPhysicalEffectByDD2(rfdevice.DD2, heroOn, false, 3000);
-									heroOn = !heroOn;
+									bEffectOk = pa.SeveralPhysicalEffectByDD2(rfdevice.DD2, bEffectOn, false, 3000);
+									bEffectOn = !bEffectOn;
 								}
 								// This final call, with the last flag true, ends the effect on the
 								// device whatever the loop's exit reason.
